@@ -352,6 +352,7 @@ public class cGame : MonoBehaviour {
 		/// play sound
 		///
 		public static void playSound(int index) {
+				m_sndQueue.AddLast(index);
 		}
 		
 		///
