@@ -183,6 +183,9 @@ public class cGame : MonoBehaviour {
 								int ey = (int)Mathf.Floor(index/m_lvlSize);
 								int ex = index - (ey*m_lvlSize);
 								addEnemy(i, ex, ey);
+								// A used cell leaves the free list, so no two enemies, or an enemy
+								// and a wall, share a cell.
+								removeFromFreeArray(index);
 								// Placement stops once 20 enemies exist, whatever cGlobal asks
 								// for. The outer check at the bottom ends the loop over the
 								// remaining types too.
@@ -191,9 +194,6 @@ public class cGame : MonoBehaviour {
 										break;
 								}
 								num--;
-								// A used cell leaves the free list, so no two enemies, or an enemy
-								// and a wall, share a cell.
-								removeFromFreeArray(index);
 						}
 						if (m_numEnemies == m_maxEnemies)
 								break;
@@ -386,10 +386,10 @@ public class cGame : MonoBehaviour {
 		/// from real to matrix coords
 		///
 		public static int fromRealToMatrixX(float pos_x) {
-				return (int)(pos_x + 7);
+				return (int)(pos_x - m_lvlLeft);
 		}
 		public static int fromRealToMatrixY(float pos_y) {
-				return (int)(pos_y + 7);
+				return (int)(pos_y - m_lvlFar);
 		}
 
 

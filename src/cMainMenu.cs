@@ -80,6 +80,9 @@ private void Update() {
    // Phase advances 30 radians per second, giving about 4.8 oscillations per second with an
    // amplitude of 1 unit.
    m_sinArg += UnityEngine.Time.deltaTime * 30;
+  } else {
+   UnityEngine.Camera.main.transform.Translate(new UnityEngine.Vector3(m_baseX - transform.position.x, 0, 0));
+   transform.position = new UnityEngine.Vector3(m_baseX, transform.position.y, transform.position.z);
   }
 }
 
@@ -131,7 +134,8 @@ void OnGUI() {
     m_buttonOverIndex = iOverBtn;
   }
   
-  m_minClickTime -= UnityEngine.Time.deltaTime;
+  // Time steps on the repaint call alone, as OnGUI runs for each event of a frame.
+  if (UnityEngine.Event.current.type == UnityEngine.EventType.Repaint) m_minClickTime -= UnityEngine.Time.deltaTime;
   // The 0.5 s lockout stops one click from starting several fades.
   if (UnityEngine.Input.GetMouseButtonDown(0) && iOverBtn >= 0 && m_minClickTime <= 0) {
     m_minClickTime = 0.5f;
@@ -145,7 +149,7 @@ void OnGUI() {
   }   
 
    if (m_bFadeIn) {
-    m_alphaFadeValue += UnityEngine.Time.deltaTime;
+    if (UnityEngine.Event.current.type == UnityEngine.EventType.Repaint) m_alphaFadeValue += UnityEngine.Time.deltaTime;
     if (m_alphaFadeValue >= 1.0f) { 
       actionAfterFade(m_actionAfterFade);
     }

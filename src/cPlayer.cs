@@ -214,8 +214,9 @@ void Update () {
     cBomb g = UnityEngine.Object.Instantiate(m_bombPref, new UnityEngine.Vector3(cGame.fromMatrixToRealX(m_mx), 0, cGame.fromMatrixToRealY(m_my)), new UnityEngine.Quaternion()) as cBomb;
     g.initBomb(m_mx, m_my, m_expLen, m_ctrlBomb);
     int bombIndex = cGame.setBombPointer(g);
-    // Bomb indices are queued in placement order so remote detonation fires the oldest bomb first.
-    m_bombQueue.AddLast(bombIndex);
+    // Control bomb indices are queued in placement order so remote detonation fires the oldest
+    // bomb first; a fused bomb is not queued, as it goes off and frees its slot on its own.
+    if (m_ctrlBomb == 1) m_bombQueue.AddLast(bombIndex);
     m_numBombs++;
     // The 0.2 s delay, shared with Fire2, keeps a held button from acting every frame.
     m_waitBeforeFire = 0.2f;

@@ -27,8 +27,9 @@ void OnGUI() {
   UnityEngine.GUI.DrawTexture(new UnityEngine.Rect(0, 0, UnityEngine.Screen.width, UnityEngine.Screen.height), m_whiteTexture);
   
   UnityEngine.GUI.DrawTexture(new UnityEngine.Rect(scrWidth/2-512, scrHeight/2 - 384, 1024, 768), m_logoQuadeVel);
-  // Fade runs at half speed: two seconds from opaque white to clear and two seconds back.
-  m_alphaFadeValue += m_iFadeDir * UnityEngine.Time.deltaTime * 0.5f;
+  // Fade runs at half speed: two seconds from opaque white to clear and two seconds back. It steps
+  // on the repaint call alone, as OnGUI runs for each event of a frame.
+  if (UnityEngine.Event.current.type == UnityEngine.EventType.Repaint) m_alphaFadeValue += m_iFadeDir * UnityEngine.Time.deltaTime * 0.5f;
   if (m_iFadeDir < 0) {
     if (m_alphaFadeValue <= 0) {
       m_alphaFadeValue = 0;

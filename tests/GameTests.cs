@@ -107,6 +107,7 @@ public class GameTests {
 		Assert.Equal((8, 1), (player.getMatrixX(), player.getMatrixY()));
 		Play("30 up");
 		Assert.Equal((8, 1), (player.getMatrixX(), player.getMatrixY()));
+		Assert.Equal((8, 1), (cGame.fromRealToMatrixX(player.transform.position.x), cGame.fromRealToMatrixY(player.transform.position.z)));
 	}
 
 	[Fact]
@@ -218,6 +219,14 @@ public class GameTests {
 		Assert.Equal(1, Bombs());
 		Play("1 fire2");
 		Assert.Equal(0, Bombs());
+
+		// a bomb set off by its fuse before the bonus is not left in the queue
+		cPlayer player = Level(0, () => cGlobal.setFireDef(1));
+		Play("1 fire1");
+		Play("160");
+		player.takeBonus(cGlobal.eBONUSTYPE_CONTROL);
+		Play("1 fire2");
+		Assert.Equal(0, Count("Exception"));
 	}
 
 	[Fact]

@@ -223,6 +223,13 @@ public static class GUI {
 	public static void DrawTexture(Rect position, Texture image) { }
 }
 
+// The engine calls OnGUI once for each event: layout, then repaint.
+public enum EventType { Layout, Repaint }
+public class Event {
+	public static readonly Event current = new Event();
+	public EventType type;
+}
+
 // The engine's frame loop, which the example drives: not a class of the engine's own.
 public static class Engine {
 	public static readonly List<GameObject> scene = new List<GameObject>();
@@ -253,9 +260,12 @@ public static class Engine {
 		foreach (MonoBehaviour b in live) {
 			Call(b, "Update");
 		}
-		s_labels.Clear();
-		foreach (MonoBehaviour b in live) {
-			Call(b, "OnGUI");
+		foreach (EventType type in new[] { EventType.Layout, EventType.Repaint }) {
+			Event.current.type = type;
+			s_labels.Clear();
+			foreach (MonoBehaviour b in live) {
+				Call(b, "OnGUI");
+			}
 		}
 		string labels = string.Join(" | ", s_labels);
 		if (labels != s_lastLabels && labels != "") {
