@@ -383,13 +383,14 @@ public class cGame : MonoBehaviour {
 		}
 
 		///
-		/// from real to matrix coords
+		/// from real to matrix coords, to the nearest cell, as a step can end a little past a
+		/// cell's centre
 		///
 		public static int fromRealToMatrixX(float pos_x) {
-				return (int)(pos_x - m_lvlLeft);
+				return (int)(pos_x - m_lvlLeft + 0.5f);
 		}
 		public static int fromRealToMatrixY(float pos_y) {
-				return (int)(pos_y - m_lvlFar);
+				return (int)(pos_y - m_lvlFar + 0.5f);
 		}
 
 

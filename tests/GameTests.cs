@@ -108,6 +108,9 @@ public class GameTests {
 		Play("30 up");
 		Assert.Equal((8, 1), (player.getMatrixX(), player.getMatrixY()));
 		Assert.Equal((8, 1), (cGame.fromRealToMatrixX(player.transform.position.x), cGame.fromRealToMatrixY(player.transform.position.z)));
+		Play("23 left");
+		Play("1");
+		Assert.Equal((7, 1), (cGame.fromRealToMatrixX(player.transform.position.x), cGame.fromRealToMatrixY(player.transform.position.z)));
 	}
 
 	[Fact]
