@@ -178,9 +178,9 @@ public class cGame : MonoBehaviour {
 						while (num > 0) {
 								int rand_index = cGlobal.randRange(0, m_lvlFreeSize-1);
 								int index = m_lvlFree[rand_index];
-								// Integer division already floors, so index 40 gives ey = 2 and ex
-								// = 40 - 34 = 6.
-								int ey = (int)Mathf.Floor(index/m_lvlSize);
+								// Integer division floors, so index 40 gives ey = 2 and ex = 40 -
+								// 34 = 6.
+								int ey = index/m_lvlSize;
 								int ex = index - (ey*m_lvlSize);
 								addEnemy(i, ex, ey);
 								// A used cell leaves the free list, so no two enemies, or an enemy
@@ -208,7 +208,7 @@ public class cGame : MonoBehaviour {
 				while (numWalls > 0) {
 						int rand_index = cGlobal.randRange(0, m_lvlFreeSize-1);
 						int index = m_lvlFree[rand_index];
-						int ey = (int)Mathf.Floor(index/m_lvlSize);
+						int ey = index/m_lvlSize;
 						int ex = index - (ey*m_lvlSize);
 						// the first wall hides the portal
 						if (numWalls == cGlobal.getNumWalls()) {

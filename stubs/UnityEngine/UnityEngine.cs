@@ -27,7 +27,6 @@ public struct Quaternion {
 }
 
 public static class Mathf {
-	public static float Floor(float f) { return (float)Math.Floor(f); }
 	public static float Sin(float f) { return (float)Math.Sin(f); }
 	public static float Clamp01(float f) { return Math.Clamp(f, 0f, 1f); }
 }
