@@ -310,9 +310,7 @@ public class cGame : MonoBehaviour {
 				// The flag is set by decNumEnemies and waits here until the portal is actually
 				// open.
 				if (m_addEventPortalMark == 1 && m_isPortalOpen == true) {
-						Quaternion rot;
-						rot = new Quaternion();
-						rot = Quaternion.AngleAxis(45f, Vector3.right);
+						Quaternion rot = Quaternion.AngleAxis(45f, Vector3.right);
 						Instantiate(portalMark_pref, new Vector3(fromMatrixToRealX(m_portalX), 1f, fromMatrixToRealY(m_portalY)), rot);
 						m_addEventPortalMark = 0;
 				}
