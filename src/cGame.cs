@@ -202,7 +202,7 @@ public class cGame : MonoBehaviour {
 				m_numBlocks = cGlobal.getNumWalls();
 				
 				int numWalls = m_numBlocks;
-				int index2 = 0;
+				int blockIndex = 0;
 				// Sized to the wall count; blockDie scans exactly m_numBlocks entries of it.
 				m_entityBlocks = new cBrick[m_numBlocks];
 				while (numWalls > 0) {
@@ -222,11 +222,11 @@ public class cGame : MonoBehaviour {
 								m_bonusY = ey;
 						}
 						m_lvlMatrix[index] = eCELL_WALL;
-						m_entityBlocks[index2] = Instantiate(wallBlock_pref, new Vector3(m_lvlLeft + ex, 0f, m_lvlFar + ey), new Quaternion()) as cBrick;
+						m_entityBlocks[blockIndex] = Instantiate(wallBlock_pref, new Vector3(m_lvlLeft + ex, 0f, m_lvlFar + ey), new Quaternion()) as cBrick;
 						// The name carries the flat cell index, which is how blockDie finds this
 						// brick again.
-						m_entityBlocks[index2].name =  "wall_" + index;
-						index2++;
+						m_entityBlocks[blockIndex].name =  "wall_" + index;
+						blockIndex++;
 						numWalls--;
 						removeFromFreeArray(index);
 				}
