@@ -60,8 +60,7 @@ void Update () {
   // sinking at 2 units per second.
   if (cGame.getGameMode () == cGame.eMODE_LEVELDONE || cGame.getGameMode() == cGame.eMODE_GAMEWIN) {
     if (m_isMoving) {
-      float speedT = m_speedT;
-      m_t += deltaTime * speedT;
+      m_t += deltaTime * m_speedT;
       if (m_t >= 1.0f) {
        m_isMoving = false;
        audio.clip = m_sndLevelDone;
