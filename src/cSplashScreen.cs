@@ -19,8 +19,6 @@ void Start () {
 }
 
 void OnGUI() {
-  float width = 256;
-  float height = 256;
   float scrWidth = UnityEngine.Screen.width;
   float scrHeight = UnityEngine.Screen.height;
   
